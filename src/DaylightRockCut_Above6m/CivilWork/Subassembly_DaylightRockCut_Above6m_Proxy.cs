@@ -25,24 +25,24 @@ namespace Subassembly
 		static DaylightRockCut_Above6m()
 		{
 			// Find the final dll file
-			string inputDllFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			inputDllFile = Path.Combine(inputDllFile, "4882caf93494493cb4c9b96681b8938f_Proxy.dll");
+			string finalDllFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			finalDllFile = Path.Combine(finalDllFile, "4882caf93494493cb4c9b96681b8938f_Proxy.dll");
 
 			// Check whether have proxy file template in build-in folder or not
-			string dllPath = Path.GetDirectoryName(Application.ExecutablePath);
-			string proxyFilePath = Path.Combine(dllPath, "ProxyDllTemplate.tpl");
+			string executableFolder = Path.GetDirectoryName(Application.ExecutablePath);
+			string templateFilePath = Path.Combine(executableFolder, "ProxyDllTemplate.tpl");
 
 			bool needRebuild = false;
 
-			if (!File.Exists(inputDllFile))
+			if (!File.Exists(finalDllFile))
 			{
 				// The final dll does not exist yet
 				needRebuild = true;
 			}
-			else if (File.Exists(proxyFilePath))
+			else if (File.Exists(templateFilePath))
 			{
 				// Rebuild when the template is newer than the final dll
-				if (File.GetLastWriteTime(inputDllFile) < File.GetLastWriteTime(proxyFilePath))
+				if (File.GetLastWriteTime(finalDllFile) < File.GetLastWriteTime(templateFilePath))
 					needRebuild = true;
 			}
 			else
@@ -54,7 +54,7 @@ namespace Subassembly
 			{
 				// Using the template to build the assembly
 
-				string sourceCodes = File.ReadAllText(proxyFilePath);
+				string sourceCodes = File.ReadAllText(templateFilePath);
 				sourceCodes = sourceCodes.Replace("%SubassemblyClassName_Proxy%", "DaylightRockCut_Above6m");
 				sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", @"4882caf93494493cb4c9b96681b8938f");
 				sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.5.131.0");
@@ -62,15 +62,15 @@ namespace Subassembly
 				string[] asmbFiles = new string[] { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll", };
 
 				// The default dll
-				if (File.Exists(inputDllFile))
-					File.Delete(inputDllFile);
+				if (File.Exists(finalDllFile))
+					File.Delete(finalDllFile);
 
 				// Buil a dll file base on the template file
-				CompileCodes(sourceCodes, asmbFiles, inputDllFile);
+				CompileCodes(sourceCodes, asmbFiles, finalDllFile);
 			}
 
 			// Load all methods after got the final dll file
-			InitializeMethods(inputDllFile);
+			InitializeMethods(finalDllFile);
 		}
 
 
